@@ -64,6 +64,8 @@ public class GameManager : MonoBehaviour
             // Only the "Game" scene has a player, so the transform is cached only there; it reads
             // the player controller set before the load finished.
             Transform = PlayerController.RB.transform;
+            // Spiders of an earlier run went with its scene, so the count starts again.
+            EnemyCounter = 0;
         }
     }
 
