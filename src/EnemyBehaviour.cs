@@ -80,6 +80,8 @@ public class EnemyBehaviour : MonoBehaviour
         {
             agent.enabled = false;
             animator.enabled = false;
+            // Idle stops the running state coroutine, so an attack doesn't go on while paused.
+            SetStates(States.Idle);
         }
     }
 
