@@ -18,6 +18,7 @@ public static class Play
 {
     static PlayerStats playerStats;
     static EnemyStats enemyStats;
+    public static VolumeProfile Profile;
     // What the commands and the status line reach, set up with each scene.
     static MainMenu menu;
     static Slider slider;
@@ -46,6 +47,8 @@ public static class Play
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         playerStats = new PlayerStats { name = "PlayerStats", health = 100, damage = 50 };
         enemyStats = new EnemyStats { name = "EnemyStats" };
+        Profile = new VolumeProfile { name = "Post Processing" };
+        Profile.components.Add(new Vignette());
         Host.Scenes["Main Menu"] = MainMenuScene;
         Host.Scenes["Game"] = GameScene;
         Host.Scenes["GameOver"] = () => gameOver = new GameObject("Game Over").AddComponent<GameOver>();
@@ -138,7 +141,7 @@ public static class Play
         slider = Add<Slider>(canvas, ("maxValue", 100f), ("value", 100f));
         menu = Add<MainMenu>(canvas, ("slider", slider), ("audioSource", canvas.AddComponent<AudioSource>()));
         var loading = new GameObject("Loading Screen");
-        (progress, continueText) = (loading.AddComponent<TextMeshProUGUI>(), loading.AddComponent<TextMeshProUGUI>());
+        (progress, continueText) = (loading.AddComponent<TextMeshProUGUI>(), Add<TextMeshProUGUI>(loading, ("enabled", false)));
         var screen = Add<LoadingScreen>(loading, ("progressBar", loading.AddComponent<Image>()), ("progress", progress), ("continueText", continueText));
         input = Add<PlayerInput>(loading, ("currentActionMap", "UI"));
         input.Bind("UI", "Continue", screen.Continue);
@@ -156,11 +159,9 @@ public static class Play
         Add<SoulBullet>(bullet, ("body", bullet.AddComponent<Rigidbody>()));
         var controller = Add<PlayerController>(player, ("cam", cam), ("rayCaster", player), ("rayDir", player), ("soulParticle", bullet),
             ("instanciation", player.transform), ("stats", playerStats), ("Stats", playerStats));
-        var profile = new VolumeProfile { name = "Post Processing" };
-        profile.components.Add(new Vignette());
         var bar = new GameObject("Health Bar");
         healthBar = bar.AddComponent<Image>();
-        Add<Character>(player, ("healthBar", healthBar), ("prof", profile), ("audio", player.AddComponent<AudioSource>()),
+        Add<Character>(player, ("healthBar", healthBar), ("prof", Profile), ("audio", player.AddComponent<AudioSource>()),
             ("clip", new AudioClip { name = "hit" }), ("Stats", playerStats));
 
         virtualCamera = new GameObject("Virtual Camera").AddComponent<CinemachineVirtualCamera>();
