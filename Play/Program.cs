@@ -150,7 +150,7 @@ public static class Play
 
     static void GameScene()
     {
-        var player = Sphere("Player", 0, 0, 0.5f, tag: "Player");
+        var player = Place("Player", 0, 0, 0.5f, tag: "Player");
         var body = player.AddComponent<Rigidbody>();
         input = player.AddComponent<PlayerInput>();
         cam = new GameObject("Main Camera").AddComponent<Camera>();
@@ -176,9 +176,9 @@ public static class Play
             ("save", buttons["save"]), ("load", buttons["load"]), ("playerStats", playerStats));
 
         prompt = Add<CanvasGroup>(new GameObject("Interact Prompt"), ("alpha", 0f));
-        var key = Add<Interactable>(Sphere("Key", 0, 5, 1, trigger: true), ("interactText", prompt), ("crosshair", crosshair));
+        var key = Add<Interactable>(Place("Key", 0, 5, 1, trigger: true), ("interactText", prompt), ("crosshair", crosshair));
 
-        var spider = Sphere("Spider", 0, 0, 0.5f, tag: "Enemy");
+        var spider = Place("Spider", 0, 0, 0.5f, tag: "Enemy");
         spider.SetActive(false);
         Add<SphereCollider>(spider, ("radius", 2f), ("isTrigger", true));
         Add<NavMeshAgent>(spider, ("stoppingDistance", 1.5f));
@@ -186,11 +186,11 @@ public static class Play
             ("clip", new AudioClip { name = "death" }), ("animator", spider.AddComponent<Animator>()));
         Add<Detector>(spider, ("behaviour", enemy));
         Add<SpawnManager>(new GameObject("Spawn Manager"), ("spiderPrefab", new[] { spider }),
-            ("spawnPos", new[] { Sphere("Spawn Point", 8, 5).transform, Sphere("Spawn Point", -8, 5).transform }));
+            ("spawnPos", new[] { Place("Spawn Point", 8, 5).transform, Place("Spawn Point", -8, 5).transform }));
 
-        gate = Sphere("Gate", 0, 12);
+        gate = Place("Gate", 0, 12);
         Add<Door>(new GameObject("Door"), ("door", gate));
-        Sphere("Ascension Point", 0, 16, 1, tag: "Ascension");
+        Place("Ascension Point", 0, 16, 1, tag: "Ascension");
         new GameObject("Light").AddComponent<Light>().gameObject.AddComponent<LightFlicker>();
         AudioManager();
 
@@ -205,7 +205,7 @@ public static class Play
     static void AudioManager() => new GameObject("Audio Manager").AddComponent<AudioSource>().gameObject.AddComponent<AudioManager>();
 
     // An object at (x, 0, z), with a sphere collider when it has a radius.
-    static GameObject Sphere(string name, float x, float z, float radius = 0, bool trigger = false, string tag = "Untagged")
+    static GameObject Place(string name, float x, float z, float radius = 0, bool trigger = false, string tag = "Untagged")
     {
         var o = new GameObject(name) { tag = tag };
         o.transform.position = new Vector3(x, 0, z);

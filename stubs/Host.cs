@@ -79,7 +79,7 @@ namespace UnityEngine
 
         internal static AsyncOperation LoadAsync(string scene) => loading = new AsyncOperation { scene = scene };
 
-        public static void Guard(Action action)
+        internal static void Guard(Action action)
         {
             try { action(); }
             catch (Exception e) { Console.Error.WriteLine(e is TargetInvocationException { InnerException: { } inner } ? inner : e); }
