@@ -169,15 +169,10 @@ namespace UnityEngine
 
         static void Advance(Coroutine c)
         {
-            try
-            {
-                if (!c.routine.MoveNext()) c.done = true;
-            }
-            catch (Exception e)
-            {
-                c.done = true;
-                Console.Error.WriteLine(e);
-            }
+            // A routine that ends or throws is done; one stopped while it ran stays stopped.
+            bool running = false;
+            Guard(() => running = c.routine.MoveNext());
+            if (!running) c.done = true;
             (c.wait, c.frame) = (c.routine.Current, frame);
             if (c.wait is WaitForSeconds wait) c.until = time + wait.seconds;
         }

@@ -296,7 +296,7 @@ namespace UnityEngine
             foreach (var sphere in Host.Colliders(Host.objects))
             {
                 var to = sphere.transform.position - ray.origin;
-                float along = Vector3.Dot(to, ray.direction), off = to.magnitude * to.magnitude - along * along;
+                float along = Vector3.Dot(to, ray.direction), off = Vector3.Dot(to, to) - along * along;
                 if (sphere.isTrigger || to.magnitude <= sphere.radius || along < 0 || off > sphere.radius * sphere.radius)
                     continue;
                 float distance = along - MathF.Sqrt(sphere.radius * sphere.radius - off);

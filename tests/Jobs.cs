@@ -50,14 +50,16 @@ public class Jobs
         Do($"look {MathF.Atan2(to.x, to.z) * Mathf.Rad2Deg}", "wait 1");
     }
 
+    static void Kill(GameObject spider)
+    {
+        Aim(spider);
+        Do("fire", "fire", "fire", "wait 1.6");
+    }
+
     static void KillBothSpiders()
     {
         Do("wait 1");
-        foreach (var spider in Spiders)
-        {
-            Aim(spider);
-            Do("fire", "fire", "fire", "wait 1.6");
-        }
+        foreach (var spider in Spiders) Kill(spider);
     }
 
     [Fact]
@@ -213,8 +215,7 @@ public class Jobs
         Assert.NotNull(Find("Gate"));
         TakeKey();
         Do("wait 1");
-        Aim(Spiders[0]);
-        Do("fire", "fire", "fire", "wait 1.6");
+        Kill(Spiders[0]);
         Assert.Equal(1, Manager.EnemyCounter);
         Assert.NotNull(Find("Gate"));
         KillBothSpiders();
