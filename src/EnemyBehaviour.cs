@@ -58,12 +58,13 @@ public class EnemyBehaviour : MonoBehaviour
             agent.destination = target.position;
 
             // Runs every frame, so the state coroutine restarts each frame; Attack keeps its
-            // cooldown in fields so it survives the restart.
-            if (PlayerInRange)
+            // cooldown in fields so it survives the restart. A hit's reaction (canBeDamaged false)
+            // is left to run its course.
+            if (PlayerInRange && canBeDamaged)
             {
                 SetStates(States.Attack);
             }
-            else if (PlayerInRange == false)
+            else if (PlayerInRange == false && canBeDamaged)
             {
                 SetStates(States.Walk);
             }
@@ -80,8 +81,10 @@ public class EnemyBehaviour : MonoBehaviour
         {
             agent.enabled = false;
             animator.enabled = false;
-            // Idle stops the running state coroutine, so an attack doesn't go on while paused.
-            SetStates(States.Idle);
+            // Idle stops the running state coroutine, so an attack doesn't go on while paused; a
+            // hit's reaction goes on, as nothing would start it again on resume.
+            if (canBeDamaged)
+                SetStates(States.Idle);
         }
     }
 
@@ -180,7 +183,9 @@ public class EnemyBehaviour : MonoBehaviour
                 attackCooldown -= Time.deltaTime;
             }
 
-            yield return new WaitForEndOfFrame();
+            // Waits for the next frame, where Update restarts the attack, so the body runs once a
+            // frame and the cooldown counts down once.
+            yield return null;
         }
 
     }

@@ -28,6 +28,8 @@ public class Interactable : MonoBehaviour, IInteractable
 
     private void OnTriggerExit(Collider other)
     {
+        if (!other.CompareTag("Player"))
+            return;
         interactText.alpha = 0f;
         crosshair.alpha = 1f;
         isInteractable = false;

@@ -41,13 +41,13 @@ public class LoadingScreen : MonoBehaviour
         // set; isDone stays false until then.
         async = SceneManager.LoadSceneAsync("Game");
         async.allowSceneActivation = false;
-        // Caps the loop at 100 frames, after which the bar stops updating while the load keeps
-        // going.
+        // Caps the loop at 100 frames once loading reached 0.9, so a slower load still sets
+        // hasLoaded before the bar stops updating.
         int safety = 0;
         while (!async.isDone)
         {
             safety++;
-            if(safety == 100)
+            if(safety >= 100 && hasLoaded)
                 break;
             // Dividing by 0.9 maps the held-back range to a full bar, e.g. progress 0.45 gives
             // 0.5, shown as "50 %".

@@ -51,7 +51,7 @@ public class PauseMenu : MonoBehaviour
 
         if (button == save)
         {
-            SaveSystem.Save(playerStats);
+            SaveGame();
         }
 
         if (button == load)
@@ -132,12 +132,21 @@ public class PauseMenu : MonoBehaviour
 
     public void SaveGame()
     {
-        SaveSystem.Save(playerStats);
+        // The asset only seeds health and damage, so the character's current values are saved.
+        SaveSystem.Save(new PlayerStats
+        {
+            currentPosition = playerStats.currentPosition,
+            health = GameManager.Manager.Character.Health,
+            damage = GameManager.Manager.Character.Damage,
+        });
     }
 
     public void LoadGame()
     {
         PlayerStats data = SaveSystem.Load();
+        // Only applies loaded values when a save came back.
+        if (data == null)
+            return;
         // Copies the loaded values into the scene's stats as well, so a later save writes what was
         // loaded.
         playerStats.health = data.health;

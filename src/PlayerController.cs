@@ -49,9 +49,9 @@ public class PlayerController : MonoBehaviour
     {
         if(!GameManager.Manager.IsPaused)
         {
-            // Only x and z are scaled by speed; y carries the vertical velocity captured at the
-            // last Move callback.
-            Vector3 velocity = new Vector3(moveInput.x * speed, moveInput.y, moveInput.z * speed);
+            // Only x and z are scaled by speed; y keeps the body's current vertical velocity, so
+            // gravity goes on acting.
+            Vector3 velocity = new Vector3(moveInput.x * speed, RB.velocity.y, moveInput.z * speed);
             // Rotates by camera yaw only, e.g. yaw 90 turns input (0,0,1) into world +x.
             velocity = Quaternion.AngleAxis(cam.transform.eulerAngles.y, Vector3.up) * velocity;
             RB.velocity = velocity;
@@ -93,7 +93,8 @@ public class PlayerController : MonoBehaviour
 
     public void Dash(InputAction.CallbackContext context)
     {
-        // started fires once per press; canDash blocks a new dash until the running one ends.
+        // started fires once per press; canDash blocks a new dash until the running one ends and
+        // its cooldown has passed.
         if (context.started && canDash == true)
         {
             // Normalization below keeps only the direction, so dashDistance alone sets the length;
@@ -113,6 +114,8 @@ public class PlayerController : MonoBehaviour
             if (hit.collider.CompareTag("Enemy"))
                 hit.collider.gameObject.GetComponentInParent<EnemyBehaviour>().DamageTaken(damage);
         }
+        else
+            hit.point = ray.origin + ray.direction * rayRange;
     }
 
     private void OnCollisionEnter(Collision collision)
@@ -139,6 +142,7 @@ public class PlayerController : MonoBehaviour
         }
         // Snaps to the exact end because the loop's last step can stop short of it.
         transform.position = endPos;
+        yield return new WaitForSeconds(dashCooldown);
         canDash = true;
 
     }

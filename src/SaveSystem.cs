@@ -55,11 +55,13 @@ public class SaveSystem : MonoBehaviour
     {
         SaveData data = null;
         string path = Application.persistentDataPath + "/save";
-        // FileMode.Open throws when no save file exists yet, so the caller gets an exception
-        // rather than null.
+        // With no save file yet, the caller gets null rather than FileMode.Open's exception.
+        if (!File.Exists(path))
+            return null;
         stream = new FileStream(path, FileMode.Open);
 
-        StreamReader reader = new StreamReader(stream, Encoding.UTF8);
+        // The reader closes the file on the way out, even when the JSON doesn't parse.
+        using StreamReader reader = new StreamReader(stream, Encoding.UTF8);
         data = JsonUtility.FromJson<SaveData>(reader.ReadToEnd());
         
         Debug.Log(stream.ToString());

@@ -15,6 +15,8 @@ namespace UnityEngine
         public const float Step = 0.02f;
         // The start sets up each scene's objects by its name.
         public static readonly Dictionary<string, Action> Scenes = new();
+        // What a frame adds to a background load's progress; a test may slow the load down.
+        public static float LoadStep = .3f;
         internal static readonly List<GameObject> objects = new();
         static readonly List<GameObject> doomed = new();
         static readonly List<Coroutine> routines = new();
@@ -34,7 +36,7 @@ namespace UnityEngine
             doomed.Clear();
             routines.Clear();
             touching.Clear();
-            (loading, next, time, frame, Quit, SceneName) = (null, null, 0, 0, false, null);
+            (loading, next, time, frame, Quit, SceneName, LoadStep) = (null, null, 0, 0, false, null, .3f);
             (Cursor.visible, Cursor.lockState) = (true, CursorLockMode.None);
             Random.generator = new(0);
         }
@@ -57,7 +59,7 @@ namespace UnityEngine
                 if (loading.allowSceneActivation && loading.progress >= .9f)
                     (next, loading.isDone, loading) = (loading.scene, true, null);
                 else
-                    loading.progress = MathF.Min(.9f, loading.progress + .3f);
+                    loading.progress = MathF.Min(.9f, loading.progress + LoadStep);
             }
             foreach (var o in doomed.ToList()) Remove(o);
             doomed.Clear();

@@ -50,16 +50,24 @@ public class Jobs
         Do($"look {MathF.Atan2(to.x, to.z) * Mathf.Rad2Deg}", "wait 1");
     }
 
-    static void Kill(GameObject spider)
+    // A hit makes a spider reel for 5 s, when further hits are ignored; three hits kill it.
+    static void Kill(params GameObject[] spiders)
     {
-        Aim(spider);
-        Do("fire", "fire", "fire", "wait 1.6");
+        for (int shot = 0; shot < 3; shot++)
+        {
+            foreach (var spider in spiders)
+            {
+                Aim(spider);
+                Do("fire");
+            }
+            Do("wait 4.2");
+        }
     }
 
     static void KillBothSpiders()
     {
         Do("wait 1");
-        foreach (var spider in Spiders) Kill(spider);
+        Kill(Spiders);
     }
 
     [Fact]
@@ -72,6 +80,11 @@ public class Jobs
         Do("continue");
         Assert.Equal("Game", Host.SceneName);
         Assert.Same(Manager.PlayerController.transform, Manager.Transform);
+        Do("pause", "main");
+        Host.LoadStep = .005f;
+        Assert.Contains("press any key", Do("start", "wait 4"));
+        Do("continue");
+        Assert.Equal("Game", Host.SceneName);
     }
 
     [Fact]
@@ -100,6 +113,10 @@ public class Jobs
         Assert.InRange(PlayerAt.x, 2.8f, 3.2f);
         Assert.InRange(PlayerAt.z, -0.01f, 0.01f);
         Assert.InRange(Manager.PlayerController.transform.eulerAngles.y, 88f, 92f);
+        // Falling speed, as gravity would give it; walking keeps it.
+        Manager.PlayerController.RB.velocity += new Vector3(0, -3, 0);
+        Do("wait 0.1");
+        Assert.True(PlayerAt.y < -0.2f);
     }
 
     [Fact]
@@ -119,18 +136,16 @@ public class Jobs
         TakeKey();
         var spider = Spiders[0];
         Aim(spider);
-        Do("fire", "fire", "wait 1.6");
-        Assert.Contains(spider, Host.Objects);
-        Do("fire", "wait 1.46");
-        Assert.Contains(spider, Host.Objects);
+        Do("fire", "fire", "fire", "wait 4.9");
         Assert.Equal(3, Bullets);
+        Do("wait 0.2");
+        Assert.Equal(0, Bullets);
+        Assert.Contains(spider, Host.Objects);
+        Do("fire", "wait 5.1", "fire", "wait 1.46");
+        Assert.Contains(spider, Host.Objects);
         Do("wait 0.04");
         Assert.DoesNotContain(spider, Host.Objects);
         Assert.Equal(1, Manager.EnemyCounter);
-        Do("wait 3.4");
-        Assert.Equal(1, Bullets);
-        Do("wait 0.2");
-        Assert.Equal(0, Bullets);
     }
 
     [Fact]
@@ -159,8 +174,13 @@ public class Jobs
         Do("wait 0.5");
         Assert.InRange((Spiders[0].transform.position - PlayerAt).magnitude, 1.49f, 1.51f);
         Assert.Equal(90f, Manager.Character.Health);
-        Do("wait 0.6");
+        Do("wait 1.1");
+        Assert.Equal(90f, Manager.Character.Health);
+        // The second spider's first bite, then the first spider's second, 2 s after its first.
+        Do("wait 0.3");
         Assert.Equal(80f, Manager.Character.Health);
+        Do("wait 0.2");
+        Assert.Equal(70f, Manager.Character.Health);
     }
 
     [Fact]
@@ -186,7 +206,7 @@ public class Jobs
     {
         EnterGame();
         TakeKey();
-        Do("wait 10");
+        Do("wait 12");
         Assert.Equal("GameOver", Host.SceneName);
         Assert.Equal((CursorLockMode.None, true), (Cursor.lockState, Cursor.visible));
         Do("main");
@@ -198,7 +218,7 @@ public class Jobs
     {
         EnterGame();
         TakeKey();
-        Do("wait 10", "restart");
+        Do("wait 12", "restart");
         Assert.Equal("Game", Host.SceneName);
         Assert.Equal(100f, Manager.Character.Health);
         TakeKey();
@@ -258,11 +278,17 @@ public class Jobs
         EnterGame();
         Do("move 0 1", "wait 0.5", "move 0 0", "pause");
         var at = PlayerAt;
+        var (stderr, errors) = (Console.Error, new StringWriter());
+        Console.SetError(errors);
         Do("load");
+        Console.SetError(stderr);
+        Assert.Equal("", errors.ToString());
         Assert.Equal((at, true), (PlayerAt, Manager.IsPaused));
+        Manager.Character.DamageTaken(30f);
         Do("save");
         var saved = JsonDocument.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "save")));
         Assert.Equal(at.z, saved.RootElement.GetProperty("position")[2].GetSingle());
+        Assert.Equal(70f, saved.RootElement.GetProperty("health").GetSingle());
         Do("resume", "move 0 1", "wait 1", "move 0 0", "pause", "load");
         Assert.Equal(at, PlayerAt);
     }
@@ -301,7 +327,7 @@ public class Jobs
         TakeKeyAndWaitForABite();
         Do("pause", "wait 5");
         Assert.Equal(90f, Manager.Character.Health);
-        Do("resume", "wait 1.5");
+        Do("resume", "wait 2.1");
         Assert.True(Manager.Character.Health < 90f);
     }
 }
