@@ -11,7 +11,7 @@ public class Character : MonoBehaviour
     [SerializeField] private AudioSource audio;
     [SerializeField] private AudioClip clip;
 
-    private Vignette v;
+    private Vignette vignette;
     private Coroutine current;
 
     [field: SerializeField] public PlayerStats Stats { get; set; }
@@ -36,9 +36,9 @@ public class Character : MonoBehaviour
         Damage = Stats.damage;
 
         // The vignette starts hidden and only shows after a hit.
-        if (prof.TryGet(out v))
+        if (prof.TryGet(out vignette))
         {
-            v.intensity.value = 0f;
+            vignette.intensity.value = 0f;
         }
     }
 
@@ -85,9 +85,9 @@ public class Character : MonoBehaviour
     {
         for (float t = 0; t < 1; t += Time.deltaTime)
         {
-            v.intensity.value = Mathf.Lerp(1f,0f,t);
+            vignette.intensity.value = Mathf.Lerp(1f,0f,t);
             yield return new WaitForEndOfFrame();
         }
-        v.intensity.value = Mathf.Lerp(1f, 0f, 1f);
+        vignette.intensity.value = Mathf.Lerp(1f, 0f, 1f);
     }
 }
