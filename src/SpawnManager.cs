@@ -20,7 +20,7 @@ public class SpawnManager : MonoBehaviour
             GameManager.Manager.EnemyCounter++;
 
             // Integer Random.Range excludes the max, so indices cover 0 to Length-1.
-            GameObject clone = Instantiate(spiderPrefab[UnityEngine.Random.Range(0,spiderPrefab.Length)], pos.position, pos.rotation);
+            Instantiate(spiderPrefab[UnityEngine.Random.Range(0,spiderPrefab.Length)], pos.position, pos.rotation);
             yield return new WaitForSeconds(1f);
         }
     }
