@@ -76,9 +76,9 @@ public class PlayerController : MonoBehaviour
     {
         if(!GameManager.Manager.IsPaused)
         {
-            var temp = context.ReadValue<Vector2>();
-            // x and z come from the stick; y keeps the current fall speed for Update.
-            moveInput = new Vector3(temp.x, RB.velocity.y, temp.y);
+            var input = context.ReadValue<Vector2>();
+            // x and z come from the stick; y keeps the current fall speed for Dash.
+            moveInput = new Vector3(input.x, RB.velocity.y, input.y);
         }
     }
 
